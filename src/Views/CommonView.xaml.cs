@@ -1,0 +1,10 @@
+namespace HartFileConfigurationCommunication.Views
+{
+    public partial class CommonView
+    {
+        public CommonView()
+        {
+            InitializeComponent();
+        }
+    }
+}

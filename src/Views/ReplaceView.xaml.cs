@@ -1,0 +1,10 @@
+namespace HartFileConfigurationCommunication.Views
+{
+    public partial class ReplaceView
+    {
+        public ReplaceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace HartFileConfigurationCommunication.Views
+{
+    public partial class ScanView
+    {
+        public ScanView()
+        {
+            InitializeComponent();
+        }
+    }
+}
