@@ -92,18 +92,13 @@ namespace CommonFileConfigurationCommunication.Communications
     /// </summary>
     public class DeviceOfflineCommunication : IDeviceCommunication
     {
-        public DeviceOfflineCommunication(string protocolName, string version, string additionalInfo, Dictionary<string, object> services)
+        public DeviceOfflineCommunication(string version, string additionalInfo, Dictionary<string, object> services)
         {
-            ProtocolName = protocolName;
             Version = version;
             AdditionalInfo = additionalInfo;
             PossibleDeviceServices = services;
         }
 
-        /// <summary>
-        /// The protocol that can bring the device online.
-        /// </summary>
-        public string ProtocolName { get; }
         public string Version { get; }
         public string AdditionalInfo { get; }
         public Dictionary<string, object> PossibleDeviceServices { get; }
@@ -133,7 +128,8 @@ namespace CommonFileConfigurationCommunication.Communications
 namespace CommonFileConfigurationCommunication.Factories
 {
     /// <summary>
-    /// Makes devices from their configurations.
+    /// Makes devices from their configurations. The category and protocol name that the host files
+    /// devices under are not kept here.
     /// </summary>
     public static class DeviceFactory
     {
@@ -145,16 +141,16 @@ namespace CommonFileConfigurationCommunication.Factories
         {
             var communication = new DeviceHartCommunication(byte.Parse(settings.Address), configuration.Version, configuration.Description,
                 settings.BaudRate, settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, CreateServices(settings), null, null);
-            return new Device(configuration, communication, configuration.Name, additionalStatuses) { Category = category };
+            return new Device(configuration, communication, configuration.Name, additionalStatuses);
         }
 
         /// <summary>
-        /// A device with no line, that the protocol named can bring online.
+        /// A device with no line.
         /// </summary>
         public static Device CreateDevice(DeviceConfiguration configuration, string protocolName, string category)
         {
-            var communication = new DeviceOfflineCommunication(protocolName, configuration.Version, configuration.Description, CreateServices(null));
-            return new Device(configuration, communication, configuration.Name, new List<AdditionalStatus>()) { Category = category };
+            var communication = new DeviceOfflineCommunication(configuration.Version, configuration.Description, CreateServices(null));
+            return new Device(configuration, communication, configuration.Name, new List<AdditionalStatus>());
         }
 
         private static Dictionary<string, object> CreateServices(DeviceCommunicationSettings settings)
@@ -173,15 +169,14 @@ namespace CommonFileConfigurationCommunication.ViewModels
     /// </summary>
     public class DeviceConfigurationViewModel
     {
+        /// <param name="protocolTitle">The protocol's title; the list does not show it.</param>
         public DeviceConfigurationViewModel(FileDeviceConfiguration configuration, string protocolTitle, string configurationPath)
         {
             Configuration = configuration;
-            ProtocolTitle = protocolTitle;
             ConfigurationPath = configurationPath;
         }
 
         public FileDeviceConfiguration Configuration { get; }
-        public string ProtocolTitle { get; }
         public string ConfigurationPath { get; }
         public string Name => Configuration.Name;
         public string Version => Configuration.Version;

@@ -97,7 +97,6 @@ namespace Configurer.CommonObjects.ProjectClasses
         public DeviceConfiguration Configuration { get; }
         public IDeviceCommunication DeviceCommunication { get; }
         public string Name { get; }
-        public string Category { get; set; }
         public List<AdditionalStatus> AdditionalStatuses { get; }
         public bool IsDeviceOnline { get; set; }
         public bool IsDeviceConflict { get; set; }
@@ -166,20 +165,18 @@ namespace Configurer.CommonObjects.CommunicationClasses
     }
 
     /// <summary>
-    /// What a read or write left undone.
+    /// What a read or write left undone. The error text is not kept: nothing reads it.
     /// </summary>
     public class ReadWriteResult
     {
         public ReadWriteResult(List<Attribute> failedAttributes, string error)
         {
             FailedAttributes = failedAttributes;
-            Error = error;
         }
 
         public List<Parameter> FailedParameters { get; set; }
         public List<Parameter> FailedOutOfRangeParameters { get; set; }
         public List<Attribute> FailedAttributes { get; }
-        public string Error { get; }
     }
 
     /// <summary>
