@@ -56,9 +56,11 @@ namespace HartFileConfigurationCommunication.Tests
             viewModel.DeviceVersions.SelectedValue = new ComboBoxValues("9.9", "9.9");
             Assert.Same(newer, viewModel.SelectedConfigurationToAdd);
 
-            // Selecting nothing reloads no versions and changes no choice.
+            // Selecting nothing reloads no versions and changes no choice, nor does a version
+            // picked afterwards in the list still shown.
             viewModel.SelectedConfiguration = null;
             Assert.Equal(2, viewModel.DeviceVersions.PossibleValues.Count);
+            viewModel.DeviceVersions.SelectedValue = viewModel.DeviceVersions.PossibleValues[1];
             Assert.Same(newer, viewModel.SelectedConfigurationToAdd);
         }
     }

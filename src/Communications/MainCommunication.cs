@@ -171,7 +171,9 @@ namespace HartFileConfigurationCommunication.Communications
                 {
                     // Попытка "Поиска" устройства
                     var foundDevice = await ReadConfigurationFromDevice(channel, currentAddress.ToString(), cancellationToken);
-                    if (foundDevice != null)
+                    // A Danger device with no communication (the configuration can't be read) is
+                    // not listed: the read failure is already logged.
+                    if (foundDevice?.DeviceCommunication != null)
                     {
                         foundDevices.Add(foundDevice);
                         var progress1 = new ScanNetworkAsyncProgress(foundDevice);
@@ -200,6 +202,9 @@ namespace HartFileConfigurationCommunication.Communications
             // Warnings added below go into this list, which is also handed to the device factory.
             var additionalStatuses = new List<AdditionalStatus>();
             var selectedDevice = await CreateDeviceFromConfiguration(channel, pollingAddress, cancellationToken, additionalStatuses);
+            // A configuration that can't be read gives a Danger device with no communication.
+            if (selectedDevice.DeviceCommunication == null)
+                return selectedDevice;
             // Проверка доступности устройства
             var checkStatus = await selectedDevice.DeviceCommunication.CheckIsOnline();
             // Устройство недоступно

@@ -57,12 +57,12 @@ namespace HartFileConfigurationCommunication.ViewModels
             get { return _selectedConfiguration;}
             set
             {
-                // A null value is stored, but versions are not reloaded and no change is raised.
+                // A null value is stored and raised, but versions are not reloaded.
                 _selectedConfiguration = value;
-                if (_selectedConfiguration == null) return;
                 // Versions are reloaded before the change is raised, so listeners already see the
                 // new version list.
-                LoadVersions();
+                if (_selectedConfiguration != null)
+                    LoadVersions();
                 this.RaisePropertyChanged(vm => vm.SelectedConfiguration);
             }
         }
@@ -106,8 +106,9 @@ namespace HartFileConfigurationCommunication.ViewModels
         /// </summary>
         private void DeviceVersions_ValueChanged(object sender, EventArgs e)
         {
-            // The chosen version arrives as the sender, so the sender must be a string. Expects
-            // SelectedConfiguration to be set.
+            // The chosen version arrives as the sender, so the sender must be a string. With no
+            // SelectedConfiguration the choice is kept.
+            if (_selectedConfiguration == null) return;
             var selectedConfigurationVersion = (string) sender;
             // Same trimming as LoadVersions: a name containing ')' is cut at the first space, e.g.
             // "X100 (1.2)" gives "X100".

@@ -148,7 +148,7 @@ namespace HartFileConfigurationCommunication.ViewModels
         {
             // A start above the end is still kept in the model and is flagged on the start field.
             // E.g. with end 10, setting start to 12 stores 12 and shows the message.
-            if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(AddressEnd))
+            if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
             {
                 _lastError = Resources.ConfigurationProtocol_RS_AddressMinGreaterThenMaxError;
                 _errorType = ValidationError.StartRange;
@@ -169,7 +169,7 @@ namespace HartFileConfigurationCommunication.ViewModels
         private void ValidateMax()
         {
             // Mirror of ValidateMin, but the error goes on the end field.
-            if (Convert.ToInt32(AddressStart) > Convert.ToInt32(_model.AddressEnd))
+            if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
             {
                 _lastError = Resources.ConfigurationProtocol_RS_AddressMaxLesserThenMinError;
                 _errorType = ValidationError.EndRange;
