@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using HartFileConfigurationCommunication.Communications;
 using Jalmenex.Configurer.Localization.Properties;
