@@ -136,7 +136,7 @@ namespace HartFileConfigurationCommunication.Communications
                 typeof(StringHartConverter),
                 typeof(UnsignedHartConverter)
             };
-            AddressStart = 0;
+            AddressStart = MinAddress;
             AddressEnd = MaxAddress;
             FindAddress = 0;
             // The view model must exist before FindDevices, which fills its DeviceConfigs and

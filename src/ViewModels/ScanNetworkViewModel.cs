@@ -135,8 +135,8 @@ namespace HartFileConfigurationCommunication.ViewModels
         {
             // Valid addresses are 0 to 63 inclusive. Text that is not an integer makes
             // Convert.ToInt32 throw.
-            if (Convert.ToInt32(value) < 0) return false;
-            if (Convert.ToInt32(value) > 63) return false;
+            if (Convert.ToInt32(value) < MainCommunication.MinAddress) return false;
+            if (Convert.ToInt32(value) > MainCommunication.MaxAddress) return false;
             return true;
         }
 
@@ -147,7 +147,7 @@ namespace HartFileConfigurationCommunication.ViewModels
         {
             // A start above the end is still kept in the model and is flagged on the start field.
             // E.g. with end 10, setting start to 12 stores 12 and shows the message.
-            if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
+            if (_model.AddressStart > _model.AddressEnd)
             {
                 _lastError = Resources.ConfigurationProtocol_RS_AddressMinGreaterThenMaxError;
                 _errorType = ValidationError.StartRange;
@@ -168,7 +168,7 @@ namespace HartFileConfigurationCommunication.ViewModels
         private void ValidateMax()
         {
             // Mirror of ValidateMin, but the error goes on the end field.
-            if (Convert.ToInt32(_model.AddressStart) > Convert.ToInt32(_model.AddressEnd))
+            if (_model.AddressStart > _model.AddressEnd)
             {
                 _lastError = Resources.ConfigurationProtocol_RS_AddressMaxLesserThenMinError;
                 _errorType = ValidationError.EndRange;
