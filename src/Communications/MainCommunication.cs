@@ -174,8 +174,7 @@ namespace HartFileConfigurationCommunication.Communications
                     if (foundDevice?.DeviceCommunication != null)
                     {
                         foundDevices.Add(foundDevice);
-                        var progress1 = new ScanNetworkAsyncProgress(foundDevice);
-                        progress.Report(progress1);
+                        progress.Report(new ScanNetworkAsyncProgress(foundDevice));
                     }
                 }
                 catch (Exception exc)
@@ -350,26 +349,22 @@ namespace HartFileConfigurationCommunication.Communications
         {
             // The first service that needs communication decides the port; with none, there is no
             // channel.
-            var requiredServices = communication.GetServices().Values.OfType<ICommunicationRequiredService>();
-            var requiredService = requiredServices?.FirstOrDefault();
+            var requiredService = communication.GetServices().Values.OfType<ICommunicationRequiredService>().FirstOrDefault();
             if (requiredService == null)
                 return null;
             // Non-serial settings map to an empty port name, which matches no channel, so null is
             // returned.
             var port = (requiredService.Loader.CommunicationSettings as SerialPortDeviceCommunicationSettings)?.SerialPort ?? string.Empty;
             // Channels lists the serial ports again on every access.
-            var res = Channels.OfType<SerialPortChannel>().FirstOrDefault(c => c.PortName.Equals(port));
-            return res;
+            return Channels.OfType<SerialPortChannel>().FirstOrDefault(c => c.PortName.Equals(port));
         }
 
         public string GetChannelName(IDeviceCommunication communication)
         {
-            var requiredServices = communication.GetServices().Values.OfType<ICommunicationRequiredService>();
-            var requiredService = requiredServices?.FirstOrDefault();
+            var requiredService = communication.GetServices().Values.OfType<ICommunicationRequiredService>().FirstOrDefault();
             if (requiredService == null)
                 return string.Empty;
-            var port = (requiredService.Loader.CommunicationSettings as SerialPortDeviceCommunicationSettings)?.SerialPort ?? string.Empty;
-            return port;
+            return (requiredService.Loader.CommunicationSettings as SerialPortDeviceCommunicationSettings)?.SerialPort ?? string.Empty;
         }
 
         public void RefreshConfigurations(IEnumerable<ICommunication> communications)
@@ -414,8 +409,7 @@ namespace HartFileConfigurationCommunication.Communications
                     if (!Directory.EnumerateDirectories(protocol).Any()) continue;
                     foreach (var type in Directory.EnumerateDirectories(protocol))
                     {
-                        var files = Directory.GetFiles(type);
-                        foreach (var file in files)
+                        foreach (var file in Directory.GetFiles(type))
                         {
                             // The suffix test is case-sensitive and has no dot.
                             if (!file.EndsWith("owencfg"))
