@@ -226,31 +226,31 @@ namespace HartFileConfigurationCommunication.Communications
                     // qualify, since nothing else can be queried.
                     var allDeviceParameters = selectedDevice.AllDeviceParameters;
                     // Доступно для чтения и у соответствующего параметра заданна спецификация
-                    var readonlydeviceParameters = 
+                    var readableDeviceParameters = 
                         allDeviceParameters.Where(par => (par.AccessRights == AccessRights.OnlyRead || par.AccessRights == AccessRights.ReadWrite)
                             && par.CommunicationParameters != null);
                     // Параметры, которые не удалось считать
-                    var result = await selectedDevice.DeviceCommunication.UpdateParameters(readonlydeviceParameters);
+                    var result = await selectedDevice.DeviceCommunication.UpdateParameters(readableDeviceParameters);
                     // Attributes of every parameter are gathered, and the readable ones with
                     // communication parameters are kept.
                     var attributes = new List<Configurer.CommonObjects.ConfigurationClasses.Attribute>();
-                    foreach (var par1 in allDeviceParameters)
+                    foreach (var parameter in allDeviceParameters)
                     {
-                        attributes.AddRange(par1.Attributes);
+                        attributes.AddRange(parameter.Attributes);
                     }
-                    var readonlyAttributes = attributes.FindAll(att => att.CommunicationParameters != null && (att.AccessRights == AccessRights.ReadWrite || att.AccessRights == AccessRights.OnlyRead));
+                    var readableAttributes = attributes.FindAll(att => att.CommunicationParameters != null && (att.AccessRights == AccessRights.ReadWrite || att.AccessRights == AccessRights.OnlyRead));
 
                     // An empty result stands in when no attribute is readable, so the failure
                     // check below still works.
                     var attributeUpdateResult = new ReadWriteResult(new List<Configurer.CommonObjects.ConfigurationClasses.Attribute>(), string.Empty);
 
-                    if (readonlyAttributes.Any())
+                    if (readableAttributes.Any())
                     {
                         // Only parameters owning at least one communicable attribute go along with
                         // the attribute read.
                         var deviceOnlyWithAttributeParams = selectedDevice.AllDeviceParameters.Where(parameter => parameter.Attributes != null).Where(parameter => parameter.Attributes.Any(attribute => attribute.CommunicationParameters != null)).ToList();
 
-                        attributeUpdateResult = await selectedDevice.DeviceCommunication.UpdateAttributes(readonlyAttributes, deviceOnlyWithAttributeParams);
+                        attributeUpdateResult = await selectedDevice.DeviceCommunication.UpdateAttributes(readableAttributes, deviceOnlyWithAttributeParams);
                     }
                     // && binds tighter than ||, so each null test guards its own Any(). A partial
                     // read only adds a warning; the device is still returned.
@@ -292,11 +292,11 @@ namespace HartFileConfigurationCommunication.Communications
             }
             // HART line settings: 1200 baud, odd parity, 8 data bits, one stop bit. The cast
             // throws InvalidCastException for any channel that is not a serial port channel.
-            var comSettingsSub = new SerialPortDeviceCommunicationSettings(pollingAddress, 1200, Parity.Odd,
+            var communicationSettings = new SerialPortDeviceCommunicationSettings(pollingAddress, 1200, Parity.Odd,
                 8, StopBits.One, ((SerialPortChannel)channel).PortName);
 
             // При создании будет осуществлена попытка найти устройство по указанному каналу
-            return DeviceFactory.CreateDevice(deviceConfiguration, comSettingsSub, additionalStatuses, _mainViewModel.SelectedConfigurationToAdd.Category);
+            return DeviceFactory.CreateDevice(deviceConfiguration, communicationSettings, additionalStatuses, _mainViewModel.SelectedConfigurationToAdd.Category);
         }
         // Прочитать конфигурацию напрямую из конфигурационного файла
         public async Task<Device> ReadConfiguration(IDeviceConfiguration configuration)
@@ -423,8 +423,8 @@ namespace HartFileConfigurationCommunication.Communications
                                 ConfigurationReader.ReadMetaData(file, out id, out name, out description, out version);
                                 // The category is the protocol folder's name, the last segment
                                 // after a backslash.
-                                var CategoryName = protocol.Split('\\').Last();
-                                var device = new FileDeviceConfiguration(id, CategoryName, name, groupName, description, version, file);
+                                var categoryName = protocol.Split('\\').Last();
+                                var device = new FileDeviceConfiguration(id, categoryName, name, groupName, description, version, file);
                                 // Items are added through the dispatcher because the collection is
                                 // used by the UI.
                                 Application.Current.Dispatcher.Invoke(new Action(() => devices.Add(new DeviceConfigurationViewModel(device, Title, file))));
@@ -450,9 +450,9 @@ namespace HartFileConfigurationCommunication.Communications
             try
             {
                 // Группировка конфигураций
-                var grouppedDevices = _mainViewModel.DeviceConfigs.GroupBy(config => config.Name.Contains(')') ? config.Name.Split(' ').FirstOrDefault() : config.Name);
+                var groupedDevices = _mainViewModel.DeviceConfigs.GroupBy(config => config.Name.Contains(')') ? config.Name.Split(' ').FirstOrDefault() : config.Name);
 
-                var list = grouppedDevices.Select(group => _mainViewModel.DeviceConfigs.LastOrDefault(config => config.Name == group.Key) ?? group.Last()).ToList();
+                var list = groupedDevices.Select(group => _mainViewModel.DeviceConfigs.LastOrDefault(config => config.Name == group.Key) ?? group.Last()).ToList();
                 // This appends to the displayed list, so callers must clear it first, as
                 // RefreshConfigurations does, or entries are doubled.
                 Application.Current.Dispatcher.Invoke(new Action(() => _mainViewModel.DisplayedDeviceConfigs.AddRange(list)));
