@@ -397,7 +397,7 @@ namespace HartFileConfigurationCommunication.Communications
                 string groupName;
                 try
                 {
-                    groupName = Resources.ResourceManager.GetString(Path.GetFileName(@"GroupName" + Path.GetFileName(group))) ?? Path.GetFileName(group);
+                    groupName = Resources.ResourceManager.GetString("GroupName" + Path.GetFileName(group)) ?? Path.GetFileName(group);
                 }
                 catch (Exception)
                 {
@@ -427,7 +427,7 @@ namespace HartFileConfigurationCommunication.Communications
                                 var device = new FileDeviceConfiguration(id, categoryName, name, groupName, description, version, file);
                                 // Items are added through the dispatcher because the collection is
                                 // used by the UI.
-                                Application.Current.Dispatcher.Invoke(new Action(() => devices.Add(new DeviceConfigurationViewModel(device, Title, file))));
+                                Application.Current.Dispatcher.Invoke(() => devices.Add(new DeviceConfigurationViewModel(device, Title, file)));
                             }
                             catch (Exception exc)
                             {
@@ -455,7 +455,7 @@ namespace HartFileConfigurationCommunication.Communications
                 var list = groupedDevices.Select(group => _mainViewModel.DeviceConfigs.LastOrDefault(config => config.Name == group.Key) ?? group.Last()).ToList();
                 // This appends to the displayed list, so callers must clear it first, as
                 // RefreshConfigurations does, or entries are doubled.
-                Application.Current.Dispatcher.Invoke(new Action(() => _mainViewModel.DisplayedDeviceConfigs.AddRange(list)));
+                Application.Current.Dispatcher.Invoke(() => _mainViewModel.DisplayedDeviceConfigs.AddRange(list));
             }
             catch (Exception exc)
             {

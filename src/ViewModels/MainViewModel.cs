@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -81,7 +82,7 @@ namespace HartFileConfigurationCommunication.ViewModels
             DisplayedDeviceConfigs = new ObservableCollection<DeviceConfigurationViewModel>();
             // Created through ViewModelSource like this class. The version list stays empty until
             // a configuration is selected.
-            DeviceVersions = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.VersionTxt, new System.Collections.Generic.List<ComboBoxValues> { }));
+            DeviceVersions = ViewModelSource.Create(() => new TitledComboBoxViewModel(Resources.VersionTxt, new List<ComboBoxValues>()));
             DeviceVersions.ValueChanged += DeviceVersions_ValueChanged;
         }
 
@@ -139,7 +140,7 @@ namespace HartFileConfigurationCommunication.ViewModels
                 : _selectedConfiguration.Name;
             
             //Находим все версии устройства с совпадающим именем
-            var deviceVersions = new System.Collections.Generic.List<string>();
+            var deviceVersions = new List<string>();
             // Versions come in DeviceConfigs order, and duplicates are kept.
             deviceVersions.AddRange(DeviceConfigs.Where(conf => conf.Name.Contains(selectedConfigurationName)).Select(conf => conf.Version));
             

@@ -201,12 +201,12 @@ namespace HartFileConfigurationCommunication.ViewModels
                 }
                 // The message is returned only for the field its error type belongs to. These
                 // names must match the property names.
-                if ((_errorType == ValidationError.StartValue || _errorType == ValidationError.StartRange))
+                if (_errorType == ValidationError.StartValue || _errorType == ValidationError.StartRange)
                 {
                     if (columnName == "AddressStart")
                         return _lastError;
                 }
-                if ((_errorType == ValidationError.EndValue || _errorType == ValidationError.EndRange))
+                if (_errorType == ValidationError.EndValue || _errorType == ValidationError.EndRange)
                 {
                     if (columnName == "AddressEnd")
                         return _lastError;
