@@ -81,8 +81,8 @@ namespace HartFileConfigurationCommunication.ViewModels
                     AddressStart = _model.AddressStart.ToString();
                     return;
                 }
-                // The model is updated first because ValidateMin compares the stored start with
-                // AddressEnd.
+                // The model is updated first because ValidateMin compares the stored start with the
+                // stored end.
                 _model.AddressStart = Convert.ToInt32(value);
                 ValidateMin();
                 OnPropertyChanged(() => AddressStart);
